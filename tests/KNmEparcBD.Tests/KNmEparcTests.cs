@@ -36,14 +36,19 @@ namespace KNmEparcBD.Tests
         {
             host = new ServiceHost(typeof(AppServerService));
             host.AddServiceEndpoint(typeof(IAppServerService), new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:" + Port + "/");
-            // The tests leave their sessions open, more than the default limit of concurrent sessions.
-            host.Description.Behaviors.Add(new ServiceThrottlingBehavior { MaxConcurrentSessions = 1000 });
+            // The tests leave their sessions open, more than Mono's default limits of concurrent
+            // sessions and calls (a session waiting for its next call counts as a call).
+            host.Description.Behaviors.Add(new ServiceThrottlingBehavior { MaxConcurrentSessions = 1000, MaxConcurrentCalls = 1000 });
             host.Open();
         }
 
-        public void Abort()
+        /// <summary>
+        /// Drops the connections of every session. Mono's Abort drops them later on another thread,
+        /// so a call right after it could still reach the old session; Close waits for them.
+        /// </summary>
+        public void Close()
         {
-            host.Abort();
+            host.Close();
         }
 
         public void Dispose()
@@ -209,7 +214,7 @@ namespace KNmEparcBD.Tests
             int errors, recsOut;
             records.AS_ApplyUpdates("cdsReconectar", "fila", -1, out errors, ref owner);
             int logins = AppServerService.Logins;
-            server.Abort();
+            server.Close();
             server.Open();
 
             Assert.Equal(1, sql.EjecutarSQL(new object[] { "SELECT 2" }, out dataOut, out error));
@@ -243,7 +248,7 @@ namespace KNmEparcBD.Tests
         public void ProgramLogin_WhenTheServerIsGone_ReturnsZeroWithTheTransportsMessage()
         {
             KNmEparc kn = LoggedIn();
-            server.Abort();
+            server.Close();
             try
             {
                 Assert.Equal(0, kn.ProgramLogin(new object[] { "usuario", "clave" }, out dataOut, out error));

@@ -53,8 +53,8 @@ namespace KNmEparcBD
 
 
         /// <summary>
-        /// On connection loss or timeout the implementation logs in again and retries once, so the
-        /// statement can run twice.
+        /// On connection loss or timeout the implementation logs in again but does not retry, since
+        /// the statement may already have run.
         /// </summary>
         int EjecutarSQL(Object pDataIN, out Object pDataOUT, out string pStError);
     }

@@ -55,9 +55,8 @@ namespace KNmEparcBD {
             // follows then runs on the new channel.
             Set_Appserver(g_valueA, g_valueB);
 
-            // This login also sets g_data_out and g_Txterror. A result of 1 is taken as failure. A
-            // connection failure during this login returns 0, so it is not treated as failure
-            // here.
+            // This login also sets g_data_out and g_Txterror. A result of 1 is taken as failure,
+            // and a connection failure during this login returns 1 too.
             int variable = this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror);
             if (variable == 1)
                 throw new COMException(g_Txterror);
@@ -74,8 +73,8 @@ namespace KNmEparcBD {
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
             // A FaultException is an error the server reported, so it is passed on without a
-            // retry. Communication and timeout failures log in again and retry once. Any failure
-            // during the retry reaches COM as it is and is not wrapped.
+            // retry. Communication and timeout failures log in again and report the inactivity
+            // message, without a retry. Any failure during the new login reaches COM as it is.
             try
             {
                 object intRegRet = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
@@ -97,33 +96,15 @@ namespace KNmEparcBD {
             }
             catch (System.ServiceModel.CommunicationException e)
             {
-                // Logs in again on a new channel, then repeats the same update once. The update
-                // may already have been applied before the connection dropped.
+                // Logs in again on a new channel, but does not repeat the update: it may already
+                // have been applied before the connection dropped.
                 InicializaServer();
-                object intRegRet = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-
-                if (intRegRet == null)
-                {
-                    return System.DBNull.Value;
-                }
-                else
-                {
-                    return intRegRet;
-                }
+                throw new COMException(e.GetType().FullName + Message);
             }
             catch (System.TimeoutException te)
             {
                 InicializaServer();
-                object intRegRet = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-
-                if (intRegRet == null)
-                {
-                    return System.DBNull.Value;
-                }
-                else
-                {
-                    return intRegRet;
-                }
+                throw new COMException(te.GetType().FullName + Message);
             }
             catch (Exception e)
             {
@@ -437,18 +418,17 @@ namespace KNmEparcBD {
             }
             catch (System.ServiceModel.CommunicationException e)
             {
-                // A connection failure or timeout does not throw here. It returns 0 with the
-                // message in p_txtError and 0 in p_data_out. InicializaServer treats only 1 as
-                // failure, so this case passes through it.
+                // A connection failure or timeout does not throw here. It returns 1, as a failed
+                // login does, with the message in p_txtError and 0 in p_data_out.
                 p_data_out = 0;
                 p_txtError = e.Message;
-                return 0;
+                return 1;
             }
             catch (System.TimeoutException te)
             {
                 p_data_out = 0;
                 p_txtError = te.Message;
-                return 0;
+                return 1;
             }
             catch (Exception e)
             {
@@ -652,8 +632,8 @@ namespace KNmEparcBD {
         }
 
         /// <summary>
-        /// This is the only non-As_ call that logs in again and retries once, after a connection
-        /// failure or a timeout.
+        /// This is the only non-As_ call that logs in again after a connection failure or a timeout.
+        /// It does not repeat the statement, which may already have run on the server.
         /// </summary>
         public int EjecutarSQL(Object pDataIN, out Object pDataOUT, out string pStError)
         {
@@ -680,38 +660,15 @@ namespace KNmEparcBD {
             }
             catch (System.ServiceModel.CommunicationException e)
             {
-                // A new login first, then the same SQL is repeated. The earlier attempt may
-                // already have run on the server.
+                // A new login, but the same SQL is not repeated: the earlier attempt may already
+                // have run on the server.
                 InicializaServer();
-                Object[] pDataIn;
-                Object[] pDataOut;
-                int respuesta;
-
-                pDataIn = (Object[])pDataIN;
-
-                respuesta = this.com.EjecutarSQL(pDataIn, out pDataOut, out pStError);
-
-
-                pDataOUT = pDataOut;
-
-                return respuesta;
-
+                throw new COMException(e.GetType().FullName + "  " + Message);
             }
             catch (System.TimeoutException te)
             {
                 InicializaServer();
-                Object[] pDataIn;
-                Object[] pDataOut;
-                int respuesta;
-
-                pDataIn = (Object[])pDataIN;
-
-                respuesta = this.com.EjecutarSQL(pDataIn, out pDataOut, out pStError);
-
-
-                pDataOUT = pDataOut;
-
-                return respuesta;
+                throw new COMException(te.GetType().FullName + "  " + Message);
             }
             catch (Exception e)
             {
@@ -720,13 +677,15 @@ namespace KNmEparcBD {
         }
 
         /// <summary>
-        /// The two values are passed to ServiceWrapper as they are. Each call replaces the channel
-        /// and does not close the old one.
+        /// The two values are passed to ServiceWrapper as they are. Each call aborts the old channel,
+        /// which may be faulted, and replaces it.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null)
+                ((System.ServiceModel.IClientChannel)com).Abort();
             ServiceWrapper<IAppServerService> serv = new ServiceWrapper<IAppServerService>(valueA, valueB);
             com = serv.Channel;
         }

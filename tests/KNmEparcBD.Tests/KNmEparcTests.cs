@@ -6,6 +6,7 @@ using System.Runtime.InteropServices;
 using System.ServiceModel;
 using System.ServiceModel.Description;
 using System.Text;
+using System.Text.RegularExpressions;
 using AppServer;
 using KNmEparcBD;
 using KNmEparcBD.ServiceReference;
@@ -14,12 +15,31 @@ using Xunit;
 namespace KNmEparcBD.Tests
 {
     /// <summary>
+    /// Keeps what the service prints. When a printed line holds DropAfter, the session's connection
+    /// is dropped once: the operation still runs on the server, but its answer never arrives.
+    /// </summary>
+    public class Printout : StringWriter
+    {
+        public string DropAfter;
+
+        public override void WriteLine(string value)
+        {
+            base.WriteLine(value);
+            if (DropAfter != null && value.Contains(DropAfter))
+            {
+                DropAfter = null;
+                OperationContext.Current.Channel.Abort();
+            }
+        }
+    }
+
+    /// <summary>
     /// Hosts the stand-in's service on a free port of localhost, and keeps what it prints.
     /// </summary>
     public class ServerFixture : IDisposable
     {
         public readonly string Port;
-        public readonly StringWriter Printed = new StringWriter();
+        public readonly Printout Printed = new Printout();
         ServiceHost host;
 
         public ServerFixture()
@@ -141,11 +161,16 @@ namespace KNmEparcBD.Tests
         }
 
         [Fact]
-        public void EjecutarSQL_ReturnsTheServersResult()
+        public void EjecutarSQL_ReturnsTheServersResult_AndRunsItOnce()
         {
-            Assert.Equal(2, LoggedIn().EjecutarSQL(new object[] { "SELECT 1", 5 }, out dataOut, out error));
+            KNmEparc kn = LoggedIn();
+            Assert.Equal(2, kn.EjecutarSQL(new object[] { "SELECT 1", 5 }, out dataOut, out error));
             Assert.Equal(new object[] { "SELECT 1", 5 }, (object[])dataOut);
             Assert.Equal("", error);
+
+            server.Printed.DropAfter = "UPDATE Y";
+            Assert.Contains(Inactivity, Assert.Throws<COMException>(() => kn.EjecutarSQL(new object[] { "UPDATE Y" }, out dataOut, out error)).Message);
+            Assert.Single(Regex.Matches(server.Printed.ToString(), "EjecutarSQL UPDATE Y"));
         }
 
         [Fact]
@@ -167,6 +192,11 @@ namespace KNmEparcBD.Tests
             Assert.Equal("1;Ana", kn.AS_GetRecords("cdsAplicar", 1, out recsOut, 0, "", ref parameters, ref owner));
             Assert.Equal("", parameters);
             Assert.Contains("cdsAplicar", ((string)kn.AS_GetProviderNames()).Split('\n'));
+
+            // The connection drops after the server applied the delta: it is not applied again.
+            server.Printed.DropAfter = "3;Eva";
+            Assert.Contains(Inactivity, Assert.Throws<COMException>(() => kn.AS_ApplyUpdates("cdsAplicar", "3;Eva", -1, out errors, ref owner)).Message);
+            Assert.Equal("1;Ana\n2;Luis\n3;Eva", kn.AS_GetRecords("cdsAplicar", -1, out recsOut, 0, null, ref parameters, ref owner));
         }
 
         [Fact]
@@ -217,9 +247,11 @@ namespace KNmEparcBD.Tests
             server.Close();
             server.Open();
 
+            // EjecutarSQL and AS_ApplyUpdates log in again but do not repeat the call.
+            Assert.Contains(Inactivity, Assert.Throws<COMException>(() => sql.EjecutarSQL(new object[] { "SELECT 2" }, out dataOut, out error)).Message);
             Assert.Equal(1, sql.EjecutarSQL(new object[] { "SELECT 2" }, out dataOut, out error));
             Assert.Equal("fila", records.AS_GetRecords("cdsReconectar", -1, out recsOut, 0, null, ref emptyParams, ref owner));
-            Assert.Equal(DBNull.Value, updates.AS_ApplyUpdates("cdsReconectar", "otra", -1, out errors, ref owner));
+            Assert.Contains(Inactivity, Assert.Throws<COMException>(() => updates.AS_ApplyUpdates("cdsReconectar", "otra", -1, out errors, ref owner)).Message);
             Assert.Equal(logins + 3, AppServerService.Logins);
 
             Assert.Contains(Inactivity, Assert.Throws<COMException>(() => date.BuscarFechaServidor()).Message);
@@ -245,13 +277,13 @@ namespace KNmEparcBD.Tests
         }
 
         [Fact]
-        public void ProgramLogin_WhenTheServerIsGone_ReturnsZeroWithTheTransportsMessage()
+        public void ProgramLogin_WhenTheServerIsGone_ReturnsOneWithTheTransportsMessage()
         {
             KNmEparc kn = LoggedIn();
             server.Close();
             try
             {
-                Assert.Equal(0, kn.ProgramLogin(new object[] { "usuario", "clave" }, out dataOut, out error));
+                Assert.Equal(1, kn.ProgramLogin(new object[] { "usuario", "clave" }, out dataOut, out error));
                 Assert.Equal(0, dataOut);
                 Assert.NotEmpty(error);
             }

@@ -15,7 +15,7 @@ namespace KNmEparcBD
         /// <summary>
         /// Must be called before any other member, since it creates the channel they all use.
         /// </summary>
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
         /// <summary>
         /// Inicia la sesión del programa en el servidor
         /// </summary>

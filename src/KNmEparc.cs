@@ -36,8 +36,8 @@ namespace KNmEparcBD {
         /// Set_Appserver keeps these two values so that InicializaServer can build a new channel
         /// with the same arguments.
         /// </summary>
-        String g_valueA;
-        String g_valueB;
+        String g_host;
+        String g_port;
         /// <summary>
         /// Text sent to the COM client in place of the exception message when the server cannot be
         /// reached or times out.
@@ -53,7 +53,7 @@ namespace KNmEparcBD {
         private void InicializaServer() {
             // Replaces the channel first, because the old one may be faulted. The login that
             // follows then runs on the new channel.
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
 
             // This login also sets g_data_out and g_Txterror. A result of 1 is taken as failure,
             // and a connection failure during this login returns 1 too.
@@ -680,13 +680,13 @@ namespace KNmEparcBD {
         /// The two values are passed to ServiceWrapper as they are. Each call aborts the old channel,
         /// which may be faulted, and replaces it.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
             if (com != null)
                 ((System.ServiceModel.IClientChannel)com).Abort();
-            ServiceWrapper<IAppServerService> serv = new ServiceWrapper<IAppServerService>(valueA, valueB);
+            ServiceWrapper<IAppServerService> serv = new ServiceWrapper<IAppServerService>(host, port);
             com = serv.Channel;
         }
 

@@ -12,12 +12,9 @@ namespace KactusDiscovery
         /// </summary>
         public T Channel { get; private set; }
 
-        /// <summary>
-        /// valueA is the server's host name or address, valueB its port.
-        /// </summary>
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string host, string port)
         {
-            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/"));
+            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://" + host + ":" + port + "/"));
             Channel = factory.CreateChannel();
         }
     }

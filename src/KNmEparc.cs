@@ -141,23 +141,23 @@ namespace KNmEparcBD {
             if (Params is System.DBNull)
                 Params = "";
 
-            object[] owner;
+            object[] arrParams;
             // An array is sent as it is. Any other value, including the empty string from above,
             // is wrapped in a one-element array, so the server always gets an object[].
             if ((Params is object[]) && !(Params is System.DBNull))
             {
-                owner = (object[])Params;
+                arrParams = (object[])Params;
             }
             else
             {
-                owner = new object[1];
-                owner[0] = Params;
+                arrParams = new object[1];
+                arrParams[0] = Params;
             }
             try
             {
-                Object s = (object)this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref owner, ref OwnerData);
+                Object s = (object)this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arrParams, ref OwnerData);
                 // Params is cleared after the call, so the COM caller never gets back the array
-                // the server returned in owner.
+                // the server returned in arrParams.
                 Params = "";
                 return s;
             }
@@ -169,14 +169,14 @@ namespace KNmEparcBD {
             catch (System.ServiceModel.CommunicationException e)
             {
                 InicializaServer();
-                Object s = (object)this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref owner, ref OwnerData);
+                Object s = (object)this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arrParams, ref OwnerData);
                 Params = "";
                 return s;
             }
             catch (System.TimeoutException te)
             {
                 InicializaServer();
-                Object s = (object)this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref owner, ref OwnerData);
+                Object s = (object)this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arrParams, ref OwnerData);
                 Params = "";
                 return s;
 
@@ -198,24 +198,24 @@ namespace KNmEparcBD {
         public object AS_DataRequest(string ProviderName, object Data)
         {
 
-            object[] owner;
+            object[] arrData;
             // DBNull becomes a one-element array holding an empty string. Any other value must
             // already be an object array, or the cast fails and reaches COM as an
             // InvalidCastException message.
             if (Data is System.DBNull)
             {
-                owner = new object[1];
-                owner[0] = "";
+                arrData = new object[1];
+                arrData[0] = "";
             }
             else
             {
-                owner = (object[])Data;
+                arrData = (object[])Data;
             }
 
             try
             {
 
-                return this.com.AS_DataRequest(ProviderName, owner);
+                return this.com.AS_DataRequest(ProviderName, arrData);
             }
             catch (System.ServiceModel.FaultException e)
             {
@@ -226,7 +226,7 @@ namespace KNmEparcBD {
                 // Only a communication failure leads to a new login and retry here. A timeout
                 // returns the inactivity message instead.
                 InicializaServer();
-                return this.com.AS_DataRequest(ProviderName, owner);
+                return this.com.AS_DataRequest(ProviderName, arrData);
             }
             catch (System.TimeoutException te)
             {

@@ -144,7 +144,7 @@ namespace KNmEparcBD {
             object[] arrParams;
             // An array is sent as it is. Any other value, including the empty string from above,
             // is wrapped in a one-element array, so the server always gets an object[].
-            if ((Params is object[]) && !(Params is System.DBNull))
+            if (Params is object[])
             {
                 arrParams = (object[])Params;
             }
@@ -155,7 +155,7 @@ namespace KNmEparcBD {
             }
             try
             {
-                Object s = (object)this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arrParams, ref OwnerData);
+                Object s = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arrParams, ref OwnerData);
                 // Params is cleared after the call, so the COM caller never gets back the array
                 // the server returned in arrParams.
                 Params = "";
@@ -169,14 +169,14 @@ namespace KNmEparcBD {
             catch (System.ServiceModel.CommunicationException e)
             {
                 InicializaServer();
-                Object s = (object)this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arrParams, ref OwnerData);
+                Object s = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arrParams, ref OwnerData);
                 Params = "";
                 return s;
             }
             catch (System.TimeoutException te)
             {
                 InicializaServer();
-                Object s = (object)this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arrParams, ref OwnerData);
+                Object s = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arrParams, ref OwnerData);
                 Params = "";
                 return s;
 

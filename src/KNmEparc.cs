@@ -57,8 +57,7 @@ namespace KNmEparcBD {
 
             // This login also sets g_data_out and g_Txterror. A result of 1 is taken as failure,
             // and a connection failure during this login returns 1 too.
-            int variable = this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror);
-            if (variable == 1)
+            if (this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new COMException(g_Txterror);
         }
         /// <summary>
@@ -495,8 +494,7 @@ namespace KNmEparcBD {
             try
             {
                 // The date and time as the server returns them. The client clock is not used.
-                System.DateTime intRegRet = this.com.BuscarFechaServidor();
-                return intRegRet;
+                return this.com.BuscarFechaServidor();
             }
             catch (System.ServiceModel.FaultException e)
             {
@@ -582,8 +580,7 @@ namespace KNmEparcBD {
                 // message, and the server is not called.
                 Object[] pDataIn = (Object[])pDataIN;
 
-                int intRegRet = this.com.GenerarRMT(pDataIn);
-                return intRegRet;
+                return this.com.GenerarRMT(pDataIn);
             }
             catch (System.ServiceModel.FaultException e)
             {
@@ -686,8 +683,7 @@ namespace KNmEparcBD {
             g_port = port;
             if (com != null)
                 ((System.ServiceModel.IClientChannel)com).Abort();
-            ServiceWrapper<IAppServerService> serv = new ServiceWrapper<IAppServerService>(host, port);
-            com = serv.Channel;
+            com = new ServiceWrapper<IAppServerService>(host, port).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)
